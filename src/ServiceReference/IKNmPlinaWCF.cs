@@ -18,6 +18,7 @@ namespace KNmPlinaBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPlinaWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmPlinaWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPlinaWCF/AS_GetParams", ReplyAction="http://kactus/IKNmPlinaWCF/AS_GetParamsResponse")]
