@@ -77,9 +77,10 @@ namespace KNmPlinaBD
         /// <returns></returns>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            // A communication or timeout error rebuilds the session and retries the update once; a
-            // failure during the retry is not caught and propagates as is. If the first attempt
-            // reached the server before failing, the delta can be sent twice.
+            // A communication error rebuilds the session and retries the update once; a failure
+            // during the retry is not caught and propagates as is. A timeout is not retried, since
+            // the server may already have applied the delta, and is reported with the inactivity
+            // message.
             try
             {
                 object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -104,15 +105,9 @@ namespace KNmPlinaBD
               }
               return result;
            }
-            catch (TimeoutException)
+            catch (TimeoutException te)
             {
-              InicializaServer();
-              object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-              if (result == null)
-              {
-                return DBNull.Value;
-              }
-              return result;
+              throw new COMException(te.GetType().FullName + Message);
            }
             catch (Exception e)
             {
@@ -355,8 +350,10 @@ ref object OwnerData)
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the earlier one; the session-based contract
+            // Aborts the earlier channel, often faulted, and replaces it; the session-based contract
             // means the server-side state starts fresh on the new channel.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKNmPlinaWCF>(valueA, valueB).Channel;
         }
 
@@ -574,9 +571,9 @@ ref object OwnerData)
 		 }
 
 		 /// <summary>
-		 /// Like AS_ApplyUpdates, a communication or timeout error re-logs in and runs the SQL once
-		 /// more, so a statement that reached the server may run twice. A failure during the retry
-		 /// is not wrapped.
+		 /// Like AS_ApplyUpdates, a communication error re-logs in and runs the SQL once more, and a
+		 /// timeout, after which the statement may already have run, is reported with the inactivity
+		 /// message. A failure during the retry is not wrapped.
 		 /// </summary>
 		 public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
 		 {
@@ -601,14 +598,9 @@ ref object OwnerData)
 				pDataOUT = pArrRes;
 				return varResult;
 			 }
-			 catch (TimeoutException)
+			 catch (TimeoutException te)
 			 {
-				InicializaServer();
-				object[] pDataTMP = (object[])pDataIN;
-				object[] pArrRes;
-				int varResult = com.EjecutarSQL(pDataTMP, out pArrRes, out pStError);
-				pDataOUT = pArrRes;
-				return varResult;
+				throw new COMException(te.GetType().FullName + "  " + Message);
 			 }
 			 catch (Exception e)
 			 {

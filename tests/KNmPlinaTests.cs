@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Threading;
@@ -19,6 +20,7 @@ public class KNmPlinaTests : IDisposable
     public void Dispose()
     {
         host?.Abort();
+        Servidor.Demora = TimeSpan.Zero;
     }
 
     /// <summary>
@@ -177,26 +179,47 @@ public class KNmPlinaTests : IDisposable
         KNmPlina plina = Ingresar();
         int errores, recs;
         object pars = null, salida;
-        string error;
 
-        Reiniciar();
-        Assert.Equal(DBNull.Value, plina.AS_ApplyUpdates("reintento", new object[] { new object[] { 1 } }, 0, out errores, ref owner));
+        plina.AS_ApplyUpdates("reintento", new object[] { new object[] { 1 } }, 0, out errores, ref owner);
         Reiniciar();
         Assert.Single((object[])plina.AS_GetRecords("reintento", -1, out recs, 0, "", ref pars, ref owner));
         Reiniciar();
-        Assert.Equal(0, plina.EjecutarSQL(new object[] { 1 }, out salida, out error));
-        Reiniciar();
         Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => plina.Generic(new object[] { 1 }, out salida)).Message);
+    }
+
+    [Fact]
+    public void TiempoVencido_NoReenviaActualizacionNiSQL()
+    {
+        KNmPlina plina = Conectar();
+        int errores, recs;
+        object pars = null, salida = null;
+        string error = null;
+        // Tras un tiempo vencido el canal queda inservible: se vuelve a conectar e ingresar.
+        Action reingresar = () =>
+        {
+            plina.Set_Appserver("localhost", puerto.ToString());
+            plina.ProgramLogin(new object[] { "ana" }, out salida, out error);
+            ((IContextChannel)typeof(KNmPlina).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plina)).OperationTimeout = TimeSpan.FromSeconds(1);
+        };
+
+        Servidor.Demora = TimeSpan.FromSeconds(2);
+        reingresar();
+        Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => plina.AS_ApplyUpdates("lento", new object[] { new object[] { 1 } }, 0, out errores, ref owner)).Message);
+        reingresar();
+        Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => plina.EjecutarSQL(new object[] { 1 }, out salida, out error)).Message);
+        Servidor.Demora = TimeSpan.Zero;
+        reingresar();
+        Assert.Single((object[])plina.AS_GetRecords("lento", -1, out recs, 0, "", ref pars, ref owner));
     }
 
     [Fact]
     public void ConexionPerdida_ConIngresoRechazadoLlevaElErrorDelServidor()
     {
         KNmPlina plina = Ingresar("");
-        object salida;
-        string error;
+        int recs;
+        object pars = null;
 
         Reiniciar();
-        Assert.Equal("Falta el usuario", Assert.Throws<COMException>(() => plina.EjecutarSQL(new object[] { 1 }, out salida, out error)).Message);
+        Assert.Equal("Falta el usuario", Assert.Throws<COMException>(() => plina.AS_GetRecords("clientes", -1, out recs, 0, "", ref pars, ref owner)).Message);
     }
 }

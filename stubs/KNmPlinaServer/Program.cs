@@ -18,6 +18,12 @@ namespace KNmPlinaServer
         private static readonly Dictionary<string, List<object[]>> proveedores = new Dictionary<string, List<object[]>>();
         private static readonly Dictionary<string, object[]> parametros = new Dictionary<string, object[]>();
 
+        /// <summary>
+        /// Espera antes de atender cada llamada salvo ProgramLogin; las pruebas la usan para vencer
+        /// el tiempo de espera del cliente.
+        /// </summary>
+        public static TimeSpan Demora = TimeSpan.Zero;
+
         private string usuario;
         private object empresa;
 
@@ -47,6 +53,7 @@ namespace KNmPlinaServer
         private void Llamada(string operacion, object nombre)
         {
             Console.WriteLine(operacion + " " + nombre);
+            System.Threading.Thread.Sleep(Demora);
             if (usuario == null)
                 throw new FaultException("No ha ingresado ningún usuario");
         }
