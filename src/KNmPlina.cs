@@ -32,11 +32,11 @@ namespace KNmPlinaBD
         private object g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// Together with g_valueB, kept by Set_Appserver so a reconnect can recreate the channel
+        /// Together with g_puerto, kept by Set_Appserver so a reconnect can recreate the channel
         /// with the same arguments.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         /// <summary>
         /// Shown to the client whenever a call fails on communication or timeout and no retry is
         /// made.
@@ -56,7 +56,7 @@ namespace KNmPlinaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // Reuses the stored login payload; if ProgramLogin was never called it is null and the
             // cast inside yields a null array.
             int rc = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -346,15 +346,15 @@ ref object OwnerData)
         }
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             // Aborts the earlier channel, often faulted, and replaces it; the session-based contract
             // means the server-side state starts fresh on the new channel.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKNmPlinaWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKNmPlinaWCF>(pStServidor, pStPuerto).Channel;
         }
 
         /// <summary>
