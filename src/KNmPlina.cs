@@ -331,9 +331,9 @@ ref object OwnerData)
             {
                 throw new COMException(Fe.Message);
             }
-            catch (CommunicationException Fe)
+            catch (CommunicationException ce)
             {
-              throw new COMException(Fe.Message);
+              throw new COMException(ce.Message);
            }
 				catch (TimeoutException te)
             {
@@ -425,9 +425,9 @@ ref object OwnerData)
             {
                 throw new COMException(Fe.Message);
             }
-            catch (CommunicationException fe)
+            catch (CommunicationException ce)
             {
-              throw new COMException(fe.GetType().FullName + Message);
+              throw new COMException(ce.GetType().FullName + Message);
             }
 				catch (TimeoutException te)
             {
