@@ -370,9 +370,8 @@ ref object OwnerData)
                 g_data_in = p_data_in;
                 // The payload must be an object[]; it is stored first so a failed cast still
                 // leaves the payload in place for the next re-login.
-                object[] _Data_in = (object[])p_data_in;
                 object[] _Data_out;
-                int varResult = com.ProgramLogin(_Data_in, out _Data_out, out p_txtError);
+                int varResult = com.ProgramLogin((object[])p_data_in, out _Data_out, out p_txtError);
                 p_data_out = _Data_out;
                 return varResult;
             }
@@ -496,9 +495,8 @@ ref object OwnerData)
 		 {
 			 try
 			 {
-				 object[] pArrProg = (object[])pArrPrograma;
 				 object[] pArrRes;
-				 com.BuscarPathProgramaArreglo(pArrProg, pStParams, pStTipUsua, pStCodUsua, out pArrRes);
+				 com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pArrRes);
 				 pDataOUT = pArrRes;
 			 }
 			 catch (FaultException e)
@@ -523,9 +521,7 @@ ref object OwnerData)
 		 {
 			 try
 			 {
-				 object[] pDataTMP = (object[])pDataIN;
-				 int varResult = com.GenerarRMT(pDataTMP);
-				 return varResult;
+				 return com.GenerarRMT((object[])pDataIN);
 			 }
 			 catch (FaultException fe)
 			 {
@@ -549,8 +545,7 @@ ref object OwnerData)
 		 {
 			 try
 			 {
-				 object[] pDataTMP = (object[])pDataIN;
-				 com.AsignaEmpresa(pDataTMP);
+				 com.AsignaEmpresa((object[])pDataIN);
 			 }
 			 catch (FaultException e)
 			 {
@@ -579,9 +574,8 @@ ref object OwnerData)
 		 {
 			 try
 			 {
-				 object[] pDataTMP = (object[])pDataIN;
 				 object[] pArrRes;
-				 int varResult = com.EjecutarSQL(pDataTMP, out pArrRes, out pStError);
+				 int varResult = com.EjecutarSQL((object[])pDataIN, out pArrRes, out pStError);
 				 pDataOUT = pArrRes;
 				 return varResult;
 			 }
@@ -592,9 +586,8 @@ ref object OwnerData)
 			 catch (CommunicationException)
 			 {
 				InicializaServer();
-				object[] pDataTMP = (object[])pDataIN;
 				object[] pArrRes;
-				int varResult = com.EjecutarSQL(pDataTMP, out pArrRes, out pStError);
+				int varResult = com.EjecutarSQL((object[])pDataIN, out pArrRes, out pStError);
 				pDataOUT = pArrRes;
 				return varResult;
 			 }
