@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Microsoft.Win32;
 using Midas;
 using KactusDiscovery;
 using System.ServiceModel;
