@@ -140,7 +140,7 @@ namespace KNmPlinaBD
             object[] myPar;
             // The service contract needs object[]; any single value is wrapped, for example 5
             // becomes { 5 }.
-            if (Params is object[] && (!(Params is DBNull)))
+            if (Params is object[])
             { myPar = (object[])Params; }
             else
             {
